@@ -86,8 +86,11 @@ namespace Setup.LicensingInstallerKit
 		/// </summary>
 		protected void DeactivateProduct()
 		{
-			// Throws when ProductConfiguration is null, because the arguments are read before the
-			// overload's null check.
+			if (ProductConfiguration == null)
+			{
+				return;
+			}
+
 			DeactivateProduct(ProductConfiguration.ProductTitle, ProductConfiguration.AssemblyVersionMajor,
 							  ProductConfiguration.AssemblyVersionMinor);
 		}
