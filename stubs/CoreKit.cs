@@ -49,9 +49,6 @@ namespace TELTATRO.CoreKit
 		}
 	}
 
-	/// <summary>
-	/// A list of language names.
-	/// </summary>
 	public class StringList : List<string>
 	{
 	}
