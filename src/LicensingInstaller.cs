@@ -307,10 +307,8 @@ namespace Setup.LicensingInstallerKit
 
 		private bool TryGetPreviousVersion(out Version previousVersion)
 		{
-			var val = InstallContext["PREVIOUSVERSION"];
-			
 			// Fails for a missing or malformed PREVIOUSVERSION, leaving previousVersion null.
-			return Version.TryParse(val, out previousVersion);
+			return Version.TryParse(InstallContext["PREVIOUSVERSION"], out previousVersion);
 		}
 		
 		private bool TryGetPreviousName(out string previousName)
